@@ -22,7 +22,7 @@ public class SteamComms
         instance.EventHandle = null;
         Photon.Pun.PhotonNetwork.NetworkingClient.EventReceived -= OnEvent;
     }
-    public static void SendEvent(VisualCueEventType eventType, string e, Photon.Realtime.ReceiverGroup who)
+    public static void SendEvent(VisualCueEventType eventType, string e, Photon.Realtime.ReceiverGroup who = Photon.Realtime.ReceiverGroup.Others)
     {
         object[] payload = { (int)eventType, e };
         var options = new Photon.Realtime.RaiseEventOptions() { Receivers = who };
