@@ -3,7 +3,6 @@
 // plain work (progress over frames, finish, cancel); nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using Photon.Pun;
 using UnityEngine;
@@ -97,9 +96,16 @@ public class Item : MonoBehaviour
             FinishCastPrimary();
         }
     }
+    /// <summary>
+    /// A finished primary use spends one of the item's uses, where it counts them.
+    /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void FinishCastPrimary()
     {
+        if (HasData(DataEntryKey.ItemUses) && GetData<OptionableIntItemData>(DataEntryKey.ItemUses).Value > 0)
+        {
+            GetData<OptionableIntItemData>(DataEntryKey.ItemUses).Value -= 1;
+        }
         finishedCast = true;
         isUsingPrimary = false;
         castProgress = 0f;
