@@ -62,18 +62,10 @@ ShowAntiZooka();
 ShowEvents();
 
 Step("Rope cannon: charged half way, then cancelled (CancelUsePrimary)");
-ChargeHalfWay(ropeCannon);
-ShowParts(ropeCannon, "while charging", "RopeCannon", "HideOnFire");
-ropeCannon.CancelUsePrimary();
-ShowParts(ropeCannon, "after the cancel", "RopeCannon", "HideOnFire");
-ShowEvents();
+ChargeHalfWayAndCancel(ropeCannon, "RopeCannon", "HideOnFire");
 
 Step("Chain launcher: charged half way, then cancelled (CancelUsePrimary)");
-ChargeHalfWay(chainLauncher);
-ShowParts(chainLauncher, "while charging", "RopeCannon (1)", "HideOnFire (1)");
-chainLauncher.CancelUsePrimary();
-ShowParts(chainLauncher, "after the cancel", "RopeCannon (1)", "HideOnFire (1)");
-ShowEvents();
+ChargeHalfWayAndCancel(chainLauncher, "RopeCannon (1)", "HideOnFire (1)");
 
 Step("Cure-All: secondary use over frames until FinishCastSecondary");
 while (!cureAll.finishedCast)
@@ -158,13 +150,17 @@ static ItemInstanceData Uses(int value)
     return data;
 }
 
-static void ChargeHalfWay(Item item)
+void ChargeHalfWayAndCancel(Item item, string cannon, string hide)
 {
     while (item.castProgress < 0.5f)
     {
         item.ContinueUsePrimary();
         EndFrame();
     }
+    ShowParts(item, "while charging", cannon, hide);
+    item.CancelUsePrimary();
+    ShowParts(item, "after the cancel", cannon, hide);
+    ShowEvents();
 }
 
 void ShowAntiZooka()
