@@ -90,8 +90,7 @@ public class Item : MonoBehaviour
             isUsingPrimary = true;
             finishedCast = false;
         }
-        castProgress = Math.Min(1f, castProgress + Time.deltaTime / usingTimePrimary);
-        if (castProgress >= 1f)
+        if (Advance())
         {
             FinishCastPrimary();
         }
@@ -124,8 +123,7 @@ public class Item : MonoBehaviour
             isUsingSecondary = true;
             finishedCast = false;
         }
-        castProgress = Math.Min(1f, castProgress + Time.deltaTime / usingTimePrimary);
-        if (castProgress >= 1f)
+        if (Advance())
         {
             FinishCastSecondary();
         }
@@ -142,6 +140,14 @@ public class Item : MonoBehaviour
     {
         isUsingSecondary = false;
         castProgress = 0f;
+    }
+    /// <summary>
+    /// Moves the cast on by this frame's time; true once it is complete.
+    /// </summary>
+    private bool Advance()
+    {
+        castProgress = Math.Min(1f, castProgress + Time.deltaTime / usingTimePrimary);
+        return castProgress >= 1f;
     }
     [PunRPC]
     [MethodImpl(MethodImplOptions.NoInlining)]
