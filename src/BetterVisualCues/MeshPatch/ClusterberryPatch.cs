@@ -12,14 +12,14 @@ namespace BetterVisualCues.MeshPatch
         public override string ItemName { get { return "Clusterberry"; } }
         public override void Created(Item __instance)
         {
-            // Both variants share one registry entry under ItemName, so whichever variant is
-            // created first supplies the restored mesh.
-            if (MeshRegistry.GetOriginal(ItemName) == null)
+            // Each variant keeps its own registry entry, ItemName or ItemName + "Red", so each is
+            // restored with its own mesh.
+            if (MeshRegistry.GetOriginal(__instance.name.Contains("Red") ? ItemName + "Red" : ItemName) == null)
             {
                 if (!__instance.name.Contains("Red"))
                     MeshRegistry.SetOriginal(ItemName, __instance.transform.Find("Cluster Berry (1)").GetComponent<MeshFilter>().sharedMesh);
                 else
-                    MeshRegistry.SetOriginal(ItemName, __instance.transform.Find("Raspberry").GetComponent<MeshFilter>().sharedMesh);
+                    MeshRegistry.SetOriginal(ItemName + "Red", __instance.transform.Find("Raspberry").GetComponent<MeshFilter>().sharedMesh);
             }
         }
         public override void AnimationUpdated(string emoteName, CharacterAnimations __instance)
@@ -31,7 +31,7 @@ namespace BetterVisualCues.MeshPatch
                 if (!PlayRemoveAnimationPatch.item?.name.Contains("Red") == true)
                     PlayRemoveAnimationPatch.item?.transform.Find("Cluster Berry (1)").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.GetOriginal(ItemName);
                 else
-                    PlayRemoveAnimationPatch.item?.transform.Find("Raspberry").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.GetOriginal(ItemName);
+                    PlayRemoveAnimationPatch.item?.transform.Find("Raspberry").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.GetOriginal(ItemName + "Red");
             }
         }
 

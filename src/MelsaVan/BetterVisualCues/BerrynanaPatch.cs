@@ -24,7 +24,7 @@ public class BerrynanaPatch : ItemPatch
 	{
 		// Three materials means the bitten swap happened. Index 2 holds the original material that
 		// was appended during the swap.
-		if (emoteName == "A_Scout_Land" && PlayRemoveAnimationPatch.item?.name.Contains("Peel") != null && PlayRemoveAnimationPatch.item.transform.Find("Bananna Berry (1)").GetComponent<MeshRenderer>().materials.Length >= 3)
+		if (emoteName == "A_Scout_Land" && PlayRemoveAnimationPatch.item?.name.Contains("Peel") == false && PlayRemoveAnimationPatch.item.transform.Find("Bananna Berry (1)").GetComponent<MeshRenderer>().materials.Length >= 3)
 		{
 			PlayRemoveAnimationPatch.item.transform.Find("Bananna Berry (1)/Leaves.002").localPosition = new Vector3(-0.0265f, -0.0117f, 0f);
 			PlayRemoveAnimationPatch.item.transform.Find("Bananna Berry (1)").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.GetOriginal("Berrynana");
