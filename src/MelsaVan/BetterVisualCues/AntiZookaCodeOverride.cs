@@ -72,7 +72,7 @@ public class AntiZookaCodeOverride : BaseCodeOverride
         }
         if (instanceData.HasData(DataEntryKey.ItemUses))
         {
-            if (((OptionableIntItemData)(object)instanceData.data[DataEntryKey.ItemUses]).Value == 3)
+            if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value == 3)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
                 var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
@@ -81,7 +81,7 @@ public class AntiZookaCodeOverride : BaseCodeOverride
                 testo.localRotation = Quaternion.identity;
                 testo.name = "AmmoSphere";
             }
-            if (((OptionableIntItemData)(object)instanceData.data[DataEntryKey.ItemUses]).Value >= 2)
+            if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value >= 2)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
                 var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
@@ -90,7 +90,7 @@ public class AntiZookaCodeOverride : BaseCodeOverride
                 testo.localRotation = Quaternion.identity;
                 testo.name = "AmmoSphere";
             }
-            if (((OptionableIntItemData)(object)instanceData.data[DataEntryKey.ItemUses]).Value >= 1)
+            if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value >= 1)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
                 var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));

@@ -35,9 +35,9 @@ public class CureAllCodeOverride : BaseCodeOverride
     /// </summary>
     public override void SecondaryUsedFinished(string ItemName, Item item)
     {
-        ((OptionableIntItemData)(object)item.data.data[DataEntryKey.ItemUses]).Value -= 1;
+        ((OptionableIntItemData)item.data.data[DataEntryKey.ItemUses]).Value -= 1;
         item.view.RPC("SetItemInstanceDataRPC", RpcTarget.All, item.data);
-        ((OptionableIntItemData)(object)item.data.data[DataEntryKey.ItemUses]).Value += 1;
+        ((OptionableIntItemData)item.data.data[DataEntryKey.ItemUses]).Value += 1;
     }
     /// <summary>
     /// Applies the received data on every client. It mirrors Created but reads instanceData instead
@@ -47,13 +47,13 @@ public class CureAllCodeOverride : BaseCodeOverride
     {
         if (instanceData.HasData(DataEntryKey.ItemUses))
         {
-            if (((OptionableIntItemData)(object)instanceData.data[DataEntryKey.ItemUses]).Value == 2)
+            if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value == 2)
             {
                 var submesh = MeshRegistry.Get("CureAll_2_Uses");
                 item.transform.Find("Jug/Jug (1)").GetComponent<MeshFilter>().sharedMesh = submesh;
                 item.transform.Find("Jug/Jug (1)").localPosition = new Vector3(0f, 0f, -1.0f);
             }
-            else if (((OptionableIntItemData)(object)instanceData.data[DataEntryKey.ItemUses]).Value == 1)
+            else if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value == 1)
             {
                 var submesh = MeshRegistry.Get("CureAll_1_Use");
                 item.transform.Find("Jug/Jug (1)").GetComponent<MeshFilter>().sharedMesh = submesh;
