@@ -21,29 +21,29 @@ public class AntiZookaCodeOverride : BaseCodeOverride
                 // Clones are renamed AmmoSphere so ItemDataUpdated can find and remove them. The
                 // source AntiSphere keeps its name and is never destroyed.
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
             if (item.GetData<OptionableIntItemData>(DataEntryKey.ItemUses).Value >= 2)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
             if (item.GetData<OptionableIntItemData>(DataEntryKey.ItemUses).Value >= 1)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
         }
     }
@@ -75,29 +75,29 @@ public class AntiZookaCodeOverride : BaseCodeOverride
             if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value == 3)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
             if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value >= 2)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
             if (((OptionableIntItemData)instanceData.data[DataEntryKey.ItemUses]).Value >= 1)
             {
                 var antiSphere = item.transform.Find("Anti-Zooka/Shell/AntiSphere");
-                var testo = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
-                testo.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                testo.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
-                testo.localRotation = Quaternion.identity;
-                testo.name = "AmmoSphere";
+                var ammoSphere = GameObject.Instantiate(antiSphere, item.transform.Find("Anti-Zooka/Shell"));
+                ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                ammoSphere.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
+                ammoSphere.localRotation = Quaternion.identity;
+                ammoSphere.name = "AmmoSphere";
             }
         }
     }

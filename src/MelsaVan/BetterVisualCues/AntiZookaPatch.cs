@@ -23,27 +23,27 @@ public class AntiZookaPatch : ItemPatch
 		{
 			// Clones the AntiSphere under Shell. The clones are renamed, so the cleanup loops
 			// never remove the template they copy from.
-			Transform transform = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
-			transform.localRotation = Quaternion.identity;
-			transform.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 		if (__instance.GetData<OptionableIntItemData>(DataEntryKey.StickyAmmo).Value >= 2)
 		{
-			Transform transform2 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform2.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform2.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
-			transform2.localRotation = Quaternion.identity;
-			transform2.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 		if (__instance.GetData<OptionableIntItemData>(DataEntryKey.StickyAmmo).Value >= 1)
 		{
-			Transform transform3 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform3.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform3.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
-			transform3.localRotation = Quaternion.identity;
-			transform3.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 	}
 
@@ -62,27 +62,27 @@ public class AntiZookaPatch : ItemPatch
 		{
 			if (__instance.GetData<OptionableIntItemData>(DataEntryKey.StickyAmmo).Value == 3)
 			{
-				Transform transform = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-				transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-				transform.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
-				transform.localRotation = Quaternion.identity;
-				transform.name = "AmmoSphere";
+				Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+				ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+				ammoSphere.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
+				ammoSphere.localRotation = Quaternion.identity;
+				ammoSphere.name = "AmmoSphere";
 			}
 			if (__instance.GetData<OptionableIntItemData>(DataEntryKey.StickyAmmo).Value >= 2)
 			{
-				Transform transform2 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-				transform2.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-				transform2.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
-				transform2.localRotation = Quaternion.identity;
-				transform2.name = "AmmoSphere";
+				Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+				ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+				ammoSphere.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
+				ammoSphere.localRotation = Quaternion.identity;
+				ammoSphere.name = "AmmoSphere";
 			}
 			if (__instance.GetData<OptionableIntItemData>(DataEntryKey.StickyAmmo).Value >= 1)
 			{
-				Transform transform3 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-				transform3.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-				transform3.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
-				transform3.localRotation = Quaternion.identity;
-				transform3.name = "AmmoSphere";
+				Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+				ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+				ammoSphere.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
+				ammoSphere.localRotation = Quaternion.identity;
+				ammoSphere.name = "AmmoSphere";
 			}
 		}
 		// Only other clients are sent the data, because the local spheres were already rebuilt
@@ -108,27 +108,27 @@ public class AntiZookaPatch : ItemPatch
 		}
 		if (((OptionableIntItemData)instanceData.data[DataEntryKey.StickyAmmo]).Value == 3)
 		{
-			Transform transform = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
-			transform.localRotation = Quaternion.identity;
-			transform.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 2.5f, 0.125f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 		if (((OptionableIntItemData)instanceData.data[DataEntryKey.StickyAmmo]).Value >= 2)
 		{
-			Transform transform2 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform2.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform2.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
-			transform2.localRotation = Quaternion.identity;
-			transform2.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 2.91f, 0.15f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 		if (((OptionableIntItemData)instanceData.data[DataEntryKey.StickyAmmo]).Value >= 1)
 		{
-			Transform transform3 = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
-			transform3.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-			transform3.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
-			transform3.localRotation = Quaternion.identity;
-			transform3.name = "AmmoSphere";
+			Transform ammoSphere = Object.Instantiate(__instance.transform.Find("Anti-Zooka/Shell/AntiSphere"), __instance.transform.Find("Anti-Zooka/Shell"));
+			ammoSphere.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+			ammoSphere.localPosition = new Vector3(-0.017f, 3.27f, 0.125f);
+			ammoSphere.localRotation = Quaternion.identity;
+			ammoSphere.name = "AmmoSphere";
 		}
 	}
 }
