@@ -10,9 +10,9 @@ public class ChainLauncherCodeOverride : BaseCodeOverride
     {
         // Each axis moves by up to progress/32 per call. At 0.64 that is ±0.02. Offsets add up
         // across frames.
-        var vector2 = new Vector3(UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32);
-        item.transform.Find("RopeCannon (1)").localPosition += vector2;
-        item.transform.Find("HideOnFire (1)").localPosition += vector2;
+        var offset = new Vector3(UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32);
+        item.transform.Find("RopeCannon (1)").localPosition += offset;
+        item.transform.Find("HideOnFire (1)").localPosition += offset;
     }
     /// <summary>
     /// Because the offsets accumulate, cancel sets absolute positions instead of undoing deltas.

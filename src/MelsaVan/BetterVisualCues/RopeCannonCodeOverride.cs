@@ -9,9 +9,9 @@ public class RopeCannonCodeOverride : BaseCodeOverride
     public override void BeingUsed(string ItemName, Item item, float progress)
     {
         // Up to progress/32 per axis per call, added onto the current position.
-        var vector2 = new Vector3(UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32);
-        item.transform.Find("RopeCannon").localPosition += vector2;
-        item.transform.Find("HideOnFire").localPosition += vector2;
+        var offset = new Vector3(UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32, UnityEngine.Random.Range(-progress, progress) / 32);
+        item.transform.Find("RopeCannon").localPosition += offset;
+        item.transform.Find("HideOnFire").localPosition += offset;
     }
     public override void UseCanceled(string ItemName, Item item)
     {
