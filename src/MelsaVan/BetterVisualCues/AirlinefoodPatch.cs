@@ -41,12 +41,12 @@ public class AirlinefoodPatch : ItemPatch
 		{
 			// Progress as a fraction of 1.2 seconds, equal to animTime / 1.2. For example,
 			// animTime 0.6 gives 0.5.
-			float num = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
-			if (num > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)/plastic").gameObject.activeInHierarchy == true)
+			float modifier = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
+			if (modifier > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)/plastic").gameObject.activeInHierarchy == true)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("airplane food (1)/plastic").gameObject.SetActive(value: false);
 			}
-			if (num > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Airlinefood_Eat_2"))
+			if (modifier > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Airlinefood_Eat_2"))
 			{
 				if (PlayRemoveAnimationPatch.item is not null)
 				{
@@ -56,7 +56,7 @@ public class AirlinefoodPatch : ItemPatch
 			}
 			// This comes after the stage 2 check, so stage 3 is the mesh left once both thresholds
 			// are passed.
-			if (num > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Airlinefood_Eat_3"))
+			if (modifier > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("airplane food (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Airlinefood_Eat_3"))
 			{
 				if (PlayRemoveAnimationPatch.item is not null)
 				{

@@ -42,10 +42,10 @@ public class BerrynanaPatch : ItemPatch
 		{
 			return;
 		}
-		float num = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
+		float modifier = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
 		// There is only one stage, and nothing changes until progress passes 0.5, that is,
 		// animTime above 0.6.
-		if (!(num > 0.5f))
+		if (!(modifier > 0.5f))
 		{
 			return;
 		}

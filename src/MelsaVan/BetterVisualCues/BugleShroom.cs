@@ -30,20 +30,20 @@ public class BugleShroom : ItemPatch
 	{
 		if (PlayRemoveAnimationPatch.anim == "A_Scout_Use_Item")
 		{
-			float num = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
+			float modifier = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
 			// Stages switch at progress above 0.25, 0.5 and 0.75, with progress = animTime / 1.2.
 			// An animTime of 0.9 gives exactly 0.75, which still shows stage 3.
-			if (num > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_2") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_2") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Eat_2");
 			}
 			// Later checks run after earlier ones, so the highest stage passed is the one left
 			// set.
-			if (num > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_3") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_3") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Eat_3");
 			}
-			if (num > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_4") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Eat_4") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Eat_4");
 			}

@@ -31,17 +31,17 @@ public class BugleShroomPoison : ItemPatch
 	{
 		if (PlayRemoveAnimationPatch.anim == "A_Scout_Use_Item")
 		{
-			float num = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
+			float modifier = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
 			// Progress is animTime / 1.2. An animTime of 0.45 gives 0.375, so only stage 2 shows.
-			if (num > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_2") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_2") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Poison_Eat_2");
 			}
-			if (num > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_3") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_3") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Poison_Eat_3");
 			}
-			if (num > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_4") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Bugle_Shroom_Poison_Eat_4") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Chubby").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Bugle_Shroom_Poison_Eat_4");
 			}

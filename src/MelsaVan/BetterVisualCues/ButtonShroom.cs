@@ -30,18 +30,18 @@ public class ButtonShroom : ItemPatch
 	{
 		if (PlayRemoveAnimationPatch.anim == "A_Scout_Use_Item")
 		{
-			float num = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
+			float modifier = 1f / (1.2f / PlayRemoveAnimationPatch.animTime);
 			// With progress = animTime / 1.2, the mesh stays whole until animTime passes 0.3, and
 			// the last stage needs animTime above 0.9.
-			if (num > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_2") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.25f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_2") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Button_Shroom_Eat_2");
 			}
-			if (num > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_3") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.5f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_3") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Button_Shroom_Eat_3");
 			}
-			if (num > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_4") && PlayRemoveAnimationPatch.item is not null)
+			if (modifier > 0.75f && PlayRemoveAnimationPatch.item?.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh != MeshRegistry.Get("Button_Shroom_Eat_4") && PlayRemoveAnimationPatch.item is not null)
 			{
 				PlayRemoveAnimationPatch.item.transform.Find("Mushroom Normie (1)").GetComponent<MeshFilter>().sharedMesh = MeshRegistry.Get("Button_Shroom_Eat_4");
 			}
