@@ -42,7 +42,7 @@ public class Plugin : BaseUnityPlugin
     /// Plays another player's use animation on that player's character, or stops it with the land
     /// animation. SteamComms gives the sender's NickName as its id.
     /// </summary>
-    private static void OnVisualCue(string playerId, VisualCueEventType eventType, string e)
+    private static void OnVisualCue(string playerId, VisualCueEventType eventType, string json)
     {
         var character = Character.AllCharacters.Find(c => c.view.Owner?.NickName == playerId);
         if (character == null)
@@ -52,7 +52,7 @@ public class Plugin : BaseUnityPlugin
         var animator = character.gameObject.GetComponentInChildren<Animator>();
         if (eventType == VisualCueEventType.PLAY_USE_ANIM || eventType == VisualCueEventType.PLAY_SECONDARY_USE_ANIM)
         {
-            animator.Play(JsonConvert.DeserializeObject<AnimationData>(e).ThirdPersonUseAnim);
+            animator.Play(JsonConvert.DeserializeObject<AnimationData>(json).ThirdPersonUseAnim);
         }
         else
         {

@@ -22,9 +22,9 @@ public class SteamComms
         instance.EventHandle = null;
         Photon.Pun.PhotonNetwork.NetworkingClient.EventReceived -= OnEvent;
     }
-    public static void SendEvent(VisualCueEventType eventType, string e, Photon.Realtime.ReceiverGroup who = Photon.Realtime.ReceiverGroup.Others)
+    public static void SendEvent(VisualCueEventType eventType, string json, Photon.Realtime.ReceiverGroup who = Photon.Realtime.ReceiverGroup.Others)
     {
-        object[] payload = { (int)eventType, e };
+        object[] payload = { (int)eventType, json };
         var options = new Photon.Realtime.RaiseEventOptions() { Receivers = who };
         // Unreliable sends may be dropped or arrive out of order, so events must not carry state
         // that has to arrive.
@@ -65,14 +65,14 @@ public class SteamComms
             return;
         }
         // Layout is [int event type, string], matching the payload built in SendEvent.
-        object[] objArr = (object[])e.CustomData;
+        object[] payload = (object[])e.CustomData;
         var playerId = PhotonIdToString(e.Sender);
         if (playerId == null)
         {
             return;
         }
-        var evt = (VisualCueEventType)(int)objArr[0];
-        var str = (string)objArr[1];
-        instance.EventHandle?.Invoke(playerId, evt, str);
+        var evt = (VisualCueEventType)(int)payload[0];
+        var json = (string)payload[1];
+        instance.EventHandle?.Invoke(playerId, evt, json);
     }
 }
